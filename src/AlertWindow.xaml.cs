@@ -83,6 +83,14 @@ namespace lorlatra
             return AlertWindow.Show("提示", content, pwindow);
         }
 
+        /// <summary>
+        /// No owner: for callers that have no window at hand.
+        /// </summary>
+        public static bool? Show(string content)
+        {
+            return AlertWindow.Show(content, null);
+        }
+
         private void CloseButtonDown(object sender, RoutedEventArgs e)
         {
             this.Close();

@@ -1,4 +1,3 @@
-using lorlatra.http;
 
 namespace lorlatra
 {

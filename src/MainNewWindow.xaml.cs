@@ -27,7 +27,6 @@ using System.Windows.Threading;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Timer = System.Windows.Forms.Timer;
 using Application = System.Windows.Application;
-using lorlatra.Win;
 using System.IO;
 using System.Diagnostics;
 using System.Net.Http;

@@ -94,6 +94,9 @@ namespace lorlatra.tools
         /// 是否为节点分类，为1时lineid为节点分类ID，需要调用checkline获取lineid
         /// </summary>
         public int isSub { get; set; }
+        public bool select { get; set; }
+        public string serverConfUrl { get; set; }
+        public string downloadDate { get; set; }
         /// <summary>
         /// 获取剩余时间 格式：xx天xx小时
         /// </summary>

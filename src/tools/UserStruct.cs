@@ -306,7 +306,7 @@ namespace lorlatra.tools
     }
     public class PrecheckMobile
     {
-        private static readonly string url = "/api/app/desk/changepwd";
+        private static readonly string url = "/api/app/desk/precheckmobile";
 
         /// <summary>
         /// 验证码
