@@ -9,8 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using YamlDotNet.RepresentationModel;
 using System.Net.Http;
-using static lorlatra.TunnelStatistics;
 using System.Xaml;
+using Newtonsoft.Json;
+using System.IO;
+using System.Text;
 
 namespace lorlatra.tools
 {
@@ -31,6 +33,47 @@ namespace lorlatra.tools
         /// One shared client for every check, instead of a new client per call.
         /// </summary>
         private static HttpClient httpClient = new HttpClient();
+
+        /// <summary>
+        /// 以 JSON 提交到接口地址，withToken 时带上登录 token；连不上服务器时抛出 AggregateException
+        /// </summary>
+        public static Task<string> HttpAsyncJson(string url, object body, bool withToken)
+        {
+            var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            return PostAsync(url, content, withToken);
+        }
+
+        /// <summary>
+        /// 以 multipart 上传文件（字段 file），data 的字段一并提交
+        /// </summary>
+        public static Task<string> UploadImageAsync<T>(string url, string filePath, T data)
+        {
+            var content = new MultipartFormDataContent();
+            content.Add(new ByteArrayContent(File.ReadAllBytes(filePath)), "file", Path.GetFileName(filePath));
+            if (data != null)
+            {
+                foreach (var p in JObject.FromObject(data).Properties())
+                {
+                    content.Add(new StringContent(p.Value.ToString()), p.Name);
+                }
+            }
+            return PostAsync(url, content, true);
+        }
+
+        private static Task<string> PostAsync(string url, HttpContent content, bool withToken)
+        {
+            return Task.Run(() =>
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, ExeConfigInit.ApiUrl + url) { Content = content };
+                if (withToken && Config.LoginData != null)
+                {
+                    request.Headers.Add("token", Config.LoginData.token);
+                }
+                // .Result 让连接失败以 AggregateException 交给调用方
+                var response = httpClient.SendAsync(request).Result;
+                return response.Content.ReadAsStringAsync().Result;
+            });
+        }
 
         public static Task<TestNetWorkBack?> TestNetWork(string runGuid)
         {
