@@ -55,20 +55,33 @@ namespace lorlatra
         }
 
         /// <summary>
-        /// Checks the number locally first, so nothing is sent when the input is empty or invalid.
+        /// An empty or invalid number is refused with a prompt, and its box gets focus.
         /// </summary>
-        private void ServerYzmClick(object sender, RoutedEventArgs e)
+        private bool CheckPhone()
         {
             if (string.IsNullOrEmpty(tbPhone.Text))
             {
                 AlertWindow.Show("请输入手机号", this);
-                tbPhone.Focus();
-                return;
             }
-            if (!Tools.ValidatePhoneNumber(tbPhone.Text))
+            else if (!Tools.ValidatePhoneNumber(tbPhone.Text))
             {
                 AlertWindow.Show("请输入正确的手机号", this);
-                tbPhone.Focus();
+            }
+            else
+            {
+                return true;
+            }
+            tbPhone.Focus();
+            return false;
+        }
+
+        /// <summary>
+        /// Checks the number locally first, so nothing is sent when the input is empty or invalid.
+        /// </summary>
+        private void ServerYzmClick(object sender, RoutedEventArgs e)
+        {
+            if (!CheckPhone())
+            {
                 return;
             }
             this.btnServerCode.IsEnabled = false;
@@ -98,16 +111,8 @@ namespace lorlatra
         /// </summary>
         private void RegistClick(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrEmpty(tbPhone.Text))
+            if (!CheckPhone())
             {
-                AlertWindow.Show("请输入手机号", this);
-                tbPhone.Focus();
-                return;
-            }
-            if (!Tools.ValidatePhoneNumber(tbPhone.Text))
-            {
-                AlertWindow.Show("请输入正确的手机号", this);
-                tbPhone.Focus();
                 return;
             }
             if (string.IsNullOrEmpty(tbServerYzm.Text))

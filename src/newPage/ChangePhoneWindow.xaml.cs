@@ -118,18 +118,31 @@ namespace lorlatra.newPage
         #endregion
 
         #region 第二步：绑定新手机
-        private void NewCode_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// An empty or invalid number is refused with a prompt, and its box gets focus.
+        /// </summary>
+        private bool CheckPhone()
         {
             if (string.IsNullOrEmpty(tbNewPhone.Text))
             {
                 AlertWindow.Show("请输入新手机号", this);
-                tbNewPhone.Focus();
-                return;
             }
-            if (!Tools.ValidatePhoneNumber(tbNewPhone.Text))
+            else if (!Tools.ValidatePhoneNumber(tbNewPhone.Text))
             {
                 AlertWindow.Show("请输入正确的手机号", this);
-                tbNewPhone.Focus();
+            }
+            else
+            {
+                return true;
+            }
+            tbNewPhone.Focus();
+            return false;
+        }
+
+        private void NewCode_Click(object sender, RoutedEventArgs e)
+        {
+            if (!CheckPhone())
+            {
                 return;
             }
             btnNewCode.IsEnabled = false;
@@ -152,16 +165,8 @@ namespace lorlatra.newPage
 
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrEmpty(tbNewPhone.Text))
+            if (!CheckPhone())
             {
-                AlertWindow.Show("请输入新手机号", this);
-                tbNewPhone.Focus();
-                return;
-            }
-            if (!Tools.ValidatePhoneNumber(tbNewPhone.Text))
-            {
-                AlertWindow.Show("请输入正确的手机号", this);
-                tbNewPhone.Focus();
                 return;
             }
             if (string.IsNullOrEmpty(tbNewCode.Text))
