@@ -46,7 +46,7 @@ namespace lorlatra.Tests
         [Fact]
         public async Task APaidLineConnectsAndDisconnects()
         {
-            var user = await api.LoginNewUserAsync();
+            await api.LoginNewUserAsync();
             api.Pay(Config.SelectIpData.id, 30);
             await Config.LoadIpListAsync();
             var line = Config.SelectIpData;
@@ -55,6 +55,10 @@ namespace lorlatra.Tests
             var before = await new BeforeConnect { linename = line.username }.PostDataAsync();
             Assert.Equal(1, before.data.is_available);
             Assert.Equal(1, (await new CheckLine { lineid = line.id }.PostDataAsync()).data);
+
+            // MainNewWindow moves the line to the chosen node first: 全国随机 here.
+            var changed = await new ChangeIP { lineid = line.id, provinceid = -1, cityid = -1, nodecode = "", lineSpeed = 1 }.PostDataAsync();
+            Assert.Equal(1, changed.data.result);
 
             var file = WriteConfig(line);
             Service.Add(file, true);

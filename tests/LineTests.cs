@@ -89,10 +89,6 @@ namespace lorlatra.Tests
             Assert.Equal(node.cityid.ToString(), changed.data.cityid);
             Assert.False(string.IsNullOrEmpty(changed.data.ip));
 
-            // 全国随机: provinceid and cityid -1, no node code.
-            var random = await new ChangeIP { lineid = line.id, provinceid = -1, cityid = -1, nodecode = "", lineSpeed = 1 }.PostDataAsync();
-            Assert.Equal(1, random.data.result);
-
             var upgraded = await new TestUpgrade { lineid = line.id, type = 2 }.PostDataAsync();
             Assert.True(upgraded.isSucess);
             // PageMainNew replaces the list and reselects the line by name.
