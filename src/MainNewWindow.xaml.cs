@@ -69,7 +69,7 @@ namespace lorlatra
         /// The tunnel config is written here on connect and deleted on disconnect and on final
         /// close, so it holds the private key only while a tunnel may be up.
         /// </summary>
-        static readonly string configFile = System.IO.Path.Combine(userDirectory, "tmp.conf");
+        internal static readonly string configFile = System.IO.Path.Combine(userDirectory, "tmp.conf");
 
         IpListBack lineInfo = Config.SelectIpData;
 
@@ -600,7 +600,7 @@ namespace lorlatra
             var result = await resResult.PostDataAsync();
         }
 
-        private string generateNewConfig()
+        internal static string generateNewConfig()
         {
             var s = Config.SelectIpData;
 

@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using lorlatra.pages;
+using lorlatra.Tunnel;
 using lorlatra.tools;
 using lorlatra.uc;
 using Newtonsoft.Json;
@@ -419,6 +420,7 @@ namespace lorlatra
             // The button stays disabled to block double connects. Each failure path below
             // re-enables it.
             btnConnect.IsEnabled = false;
+            CheckOneLineAsync();
         }
 
         private async Task CheckOneLineAsync()
@@ -480,6 +482,17 @@ namespace lorlatra
 
         private void ChangeIPDo(bool needConnect = false)
         {
+            // The node saved in Config is asked for again; -1 means none chosen.
+            var change = new ChangeIP
+            {
+                lineid = SelectLine.id,
+                provinceid = Config.InfoConfig.provinceId ?? -1,
+                cityid = Config.InfoConfig.cityId ?? -1,
+                lineSpeed = Config.InfoConfig.lineType ?? 1,
+                nodecode = Config.InfoConfig.nodecode
+            };
+            // Not awaited. ChangeTheIpAsync reports its own failures.
+            ChangeTheIpAsync(change, needConnect);
         }
 
         private async Task ChangeTheIpAsync(ChangeIP change, bool needConnect = false)
@@ -536,11 +549,20 @@ namespace lorlatra
 
         private void Not_Connetc_Click(object sender, RoutedEventArgs e)
         {
+            if (!vpnStartTime.HasValue) return;
+            Service.Remove(MainNewWindow.configFile, true);
+            vpnStartTime = null;
+            EndTimer();
+            CallVpnDisconnect();
+            btnConnect.IsEnabled = true;
+            System.IO.File.Delete(MainNewWindow.configFile);
         }
 
 
         private void InitVPN()
         {
+            // A tunnel left up by an earlier run is taken down, so connecting starts clean.
+            Service.Remove(MainNewWindow.configFile, true);
         }
 
         private void setSelectLineInfoToUI()
@@ -612,6 +634,22 @@ namespace lorlatra
 
         private void connetVpn()
         {
+            try
+            {
+                System.IO.File.WriteAllText(MainNewWindow.configFile, MainNewWindow.generateNewConfig());
+                Service.Add(MainNewWindow.configFile, true);
+            }
+            catch (Exception x)
+            {
+                CallVpnFail(x.Message);
+                AlertWindow.Show(x.Message, this);
+                btnConnect.IsEnabled = true;
+                System.IO.File.Delete(MainNewWindow.configFile);
+                return;
+            }
+            vpnStartTime = DateTime.Now;
+            StartTimer();
+            CallVpnSuccess();
         }
 
         private IpListBack SelectLineInfo()
