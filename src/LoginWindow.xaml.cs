@@ -96,7 +96,10 @@ namespace lorlatra
 
             if (back.isFail)
             {
-                AlertWindow.Show(back.msg, this);
+                AlertWindow.Show(back.msg);
+                loadingWindow.Close();
+                this.Close();
+                return;
             }
 
             string ls = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
@@ -137,7 +140,10 @@ namespace lorlatra
                         {
                             downUrl = back.data.fileUrl
                         };
-                        wnd.ShowDialog();
+                        if (wnd.ShowDialog() != true)
+                        {
+                            AutoLogin();
+                        }
                     }
                 }
             }
@@ -513,7 +519,7 @@ namespace lorlatra
             var back = await new ExeConfig().PostDataAsync();
             if (back.isFail)
             {
-                AlertWindow.Show(back.msg, this);
+                AlertWindow.Show(back.msg);
                 return;
             }
 

@@ -181,7 +181,7 @@ namespace lorlatra
 
         private void logout_Click(object? sender, EventArgs e)
         {
-            bool? result = AlertWindow.Show("是否关闭酷熊代理？", "点击“确定”：关闭代理且代理中的程序将走本地；点击“取消”：取消，并继续使用代理。", this);
+            bool? result = AlertWindow.Show("是否关闭酷熊代理？", "点击“确定”：关闭代理且代理中的程序将走本地；点击“取消”：取消，并继续使用代理。", this, true);
 
             if (result == true)
             {
@@ -555,7 +555,10 @@ namespace lorlatra
 
                     // Started before the final ConnectSet, which would stop the timer again if the
                     // state were not connected.
-                    StartAutoChangeIp();
+                    if (Config.InfoConfig.autoChangeIp)
+                    {
+                        StartAutoChangeIp();
+                    }
 
                     vpnStartTime = DateTime.Now;
 
@@ -913,8 +916,6 @@ namespace lorlatra
             Task.Run(() =>
                 NetHelper.TestNetWork(this.runGuid).ContinueWith((t) =>
                 {
-                    // networkTestTaskAsync returns null on an exception, so t.Result can be null
-                    // here.
                     if (!t.Result.isOK)
                     {
                         //网络不正常， 切换IP
@@ -929,7 +930,7 @@ namespace lorlatra
                                 var x3 = (int)vv.lineType!;
                                 var x4 = vv.nodecode!;
 
-                                ChangeTheIpAsync(true, x1, x2, x3, x4, true);
+                                Application.Current.Dispatcher.Invoke(() => ChangeTheIpAsync(true, x1, x2, x3, x4, true));
                             }
                             else
                             {

@@ -92,6 +92,8 @@ namespace lorlatra
                     throw;
                 }
                 Process.Start(exeFile);
+                // True tells LoginWindow that the update is done and the program is ending.
+                this.DialogResult = true;
                 Application.Current.Shutdown();
             }
             catch (Exception ex)

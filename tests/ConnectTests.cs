@@ -76,6 +76,16 @@ namespace lorlatra.Tests
         }
 
         [Fact]
+        public async Task TheNetworkCheckAnswersOkForItsRun()
+        {
+            // MainNewWindow runs it once the tunnel is up and shows timeUsed as the latency.
+            var back = await NetHelper.TestNetWork("run-1");
+            Assert.True(back.isOK);
+            Assert.Equal("run-1", back.runGuid);
+            Assert.EndsWith(" ms", back.timeUsed);
+        }
+
+        [Fact]
         public async Task AForcedDisconnectFreesALineOnlineElsewhere()
         {
             await api.LoginNewUserAsync();

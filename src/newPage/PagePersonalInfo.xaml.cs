@@ -32,9 +32,11 @@ namespace lorlatra.newPage
             // Logout runs only when the delete dialog returns true.
             if (new WindowDeleteUser { Owner = Window.GetWindow(this), ShowInTaskbar = false}.ShowDialog() == true)
             {
-                // Login data is cleared first, then the login window is opened before the main
-                // window closes.
+                // Login data and the saved token are cleared first, then the login window is
+                // opened before the main window closes.
                 Config.LoginOut();
+                Config.InfoConfig.tokenInfo = "";
+                Config.SaveConfig();
                 LoginWindow l = new LoginWindow();
                 l.Show();
                 (Window.GetWindow(this) as MainNewWindow).CloseMainWindow();

@@ -87,7 +87,7 @@ namespace lorlatra.tools
                 Stopwatch stopwatch = Stopwatch.StartNew();
 
                 // The timing includes reading the whole response body, not just the headers.
-                using var response = await httpClient.GetAsync("https://www.service-check.example/check", HttpCompletionOption.ResponseContentRead);
+                using var response = await httpClient.GetAsync(ExeConfigInit.CheckUrl, HttpCompletionOption.ResponseContentRead);
 
                 stopwatch.Stop();
                 TimeSpan elapsed = stopwatch.Elapsed;
@@ -106,16 +106,24 @@ namespace lorlatra.tools
                 }
                 else
                 {
-                    Application.Current.Dispatcher.Invoke(() => AlertWindow.Show("线路连接失败，请尝试切换线路。"));
+                    ShowFailAlert();
                 }
 
                 return new TestNetWorkBack() { isOK = isSuccess, timeUsed = elapsed.TotalMilliseconds.ToString("0") + " ms", runGuid = runGuid };
             }
             catch
             {
-                Application.Current.Dispatcher.Invoke(() => AlertWindow.Show("线路连接失败，请尝试切换线路。"));
-                return null;
+                ShowFailAlert();
+                return new TestNetWorkBack() { isOK = false, runGuid = runGuid };
             }
+        }
+
+        /// <summary>
+        /// Kept out of the async method, so that WPF is loaded only when the alert is shown.
+        /// </summary>
+        private static void ShowFailAlert()
+        {
+            Application.Current.Dispatcher.Invoke(() => AlertWindow.Show("线路连接失败，请尝试切换线路。"));
         }
     }
 }

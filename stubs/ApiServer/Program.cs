@@ -379,6 +379,9 @@ app.MapPost("/stub/pay", (int? lineid, int? days) =>
     }
 });
 
+// The network check the client GETs once a tunnel is up (its checkUrl setting): code 200 means the network works.
+app.MapGet("/check", () => Results.Json(new { code = 200 }));
+
 // ---- files the handed-out URLs point at ----
 app.MapGet("/static/blank.png", () => Results.Bytes(Store.BlankPng, "image/png"));
 app.MapGet("/files/{name}", (string name) =>
