@@ -1,6 +1,8 @@
 // Stand-in for the vendor's API server (a small working replacement written from the client's callers), not the real one.
 // Routes of the contract (POST, JSON {code,msg,data}), the stub-only routes the tests drive, and the few files it serves.
-// Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
+// Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080 [--updateExe path/to/lorlatra.exe]
+using System.Diagnostics;
+using System.Net;
 using System.Text.Encodings.Web;
 using System.Text.RegularExpressions;
 using ApiServer;
@@ -15,6 +17,13 @@ foreach (var u in urls.Split(';', StringSplitOptions.RemoveEmptyEntries | String
         Console.Error.WriteLine($"ApiServer binds to 127.0.0.1 only; refusing {u}");
         return 1;
     }
+}
+// The build the update check hands out: its file version is versioncode and /download serves it.
+var updateExe = builder.Configuration["updateExe"];
+if (!string.IsNullOrEmpty(updateExe) && !File.Exists(updateExe = Path.GetFullPath(updateExe)))
+{
+    Console.Error.WriteLine($"updateExe not found: {updateExe}");
+    return 1;
 }
 builder.Services.ConfigureHttpJsonOptions(o =>
 {
@@ -41,6 +50,15 @@ async Task<IResult> Handle(HttpContext ctx, Func<Call, IResult> h, bool auth)
 }
 void Open(string path, Func<Call, IResult> h) => app.MapPost(path, (Func<HttpContext, Task<IResult>>)(ctx => Handle(ctx, h, false)));
 void Auth(string path, Func<Call, IResult> h) => app.MapPost(path, (Func<HttpContext, Task<IResult>>)(ctx => Handle(ctx, h, true)));
+// The real-name rules of /api/app/index/auth, also applied by the /webapp form: null once the user is verified.
+string? Verify(User u, string name, string card, string mobile)
+{
+    if (name.Length == 0) return "请输入真实姓名";
+    if (card.Length != 18) return "身份证号格式错误";
+    if (!Store.IsMobile(mobile)) return "手机号格式错误";
+    (u.TrueName, u.CardNo, u.AuthStatus) = (name, card, 1);
+    return null;
+}
 List<object> LinesOf(User u) => store.Lines.Where(l => l.UserId == u.Id).Select(l => View.Line(l, l.Id == u.SelectedLine)).ToList();
 
 // ---- no token needed ----
@@ -53,7 +71,12 @@ Open("/api/app/desk/execonfig", c => Ok(new
     mobileAppQrcode = "data:image/png;base64," + Convert.ToBase64String(Store.BlankPng),
 }));
 
-Open("/api/app/desk/exeversion", c => Ok(new { versioncode = "1.0.0.0", forceupdate = 0, fileUrl = c.Base + "/download/lorlatra.exe" }));
+Open("/api/app/desk/exeversion", c => Ok(new
+{
+    versioncode = updateExe == null ? "1.0.0.0" : FileVersionInfo.GetVersionInfo(updateExe).FileVersion,
+    forceupdate = 0,
+    fileUrl = c.Base + "/download/lorlatra.exe",
+}));
 
 Open("/api/app/desk/sendmsg", c =>
 {
@@ -107,6 +130,7 @@ Open("/api/app/desk/wxlogin", c =>
 {
     var s = new WxSession { Sid = Store.Hex(16), Device = c.B.Str("devicecode"), Created = DateTime.Now };
     store.Wx[s.Sid] = s;
+    Console.WriteLine($"WeChat QR code {s.Sid}: to scan it as mobile 13800000000, run: curl -X POST \"{c.Base}/stub/wxscan?sid={s.Sid}&mobile=13800000000\"");
     return Ok(new { sid = s.Sid, url = c.Base + "/static/blank.png?sid=" + s.Sid, expire = Store.WxExpire });
 });
 
@@ -126,12 +150,8 @@ Open("/api/app/desk/wxlogincheck", c =>
 // ---- token needed ----
 Auth("/api/app/index/auth", c =>
 {
-    var (name, card, m) = (c.B.Str("realName").Trim(), c.B.Str("idCard").Trim(), c.B.Str("mobile"));
-    if (name.Length == 0) return No("请输入真实姓名");
-    if (card.Length != 18) return No("身份证号格式错误");
-    if (!Store.IsMobile(m)) return No("手机号格式错误");
-    (c.Me.TrueName, c.Me.CardNo, c.Me.AuthStatus) = (name, card, 1);
-    return Ok();
+    var err = Verify(c.Me, c.B.Str("realName").Trim(), c.B.Str("idCard").Trim(), c.B.Str("mobile"));
+    return err == null ? Ok() : No(err);
 });
 
 Auth("/api/app/index/iplist", c => Ok(LinesOf(c.Me)));
@@ -388,9 +408,34 @@ app.MapGet("/files/{name}", (string name) =>
 {
     lock (store) return store.Files.TryGetValue(name, out var f) ? Results.Bytes(f.Data, f.ContentType) : Results.NotFound();
 });
-app.MapGet("/download/lorlatra.exe", () => Results.Bytes(Store.DownloadBytes, "application/octet-stream", "lorlatra.exe"));
-foreach (var (path, title) in new[] { ("/store", "商城"), ("/webapp", "实名认证"), ("/help", "帮助中心") })
+app.MapGet("/download/lorlatra.exe", () =>
+    updateExe == null ? Results.NotFound() : Results.File(updateExe, "application/octet-stream", "lorlatra.exe"));
+foreach (var (path, title) in new[] { ("/store", "商城"), ("/help", "帮助中心") })
     app.MapGet(path, () => Results.Content($"<!doctype html><meta charset=utf-8><title>{title}</title><p>{title}（替身页面）</p>", "text/html; charset=utf-8"));
+
+// Stands in for the vendor's real-name web app: webappUrl carries the login token, the form verifies that user.
+IResult WebApp(string body) => Results.Content("<!doctype html><meta charset=utf-8><title>实名认证</title>" + body, "text/html; charset=utf-8");
+IResult Form(string token, string msg) => WebApp($"<p>{WebUtility.HtmlEncode(msg)}</p><form method=post>"
+    + $"<input type=hidden name=token value=\"{WebUtility.HtmlEncode(token)}\"><p>真实姓名 <input name=realName>"
+    + "<p>身份证号 <input name=idCard maxlength=18><p><button>提交认证</button></form>");
+const string Expired = "<p>链接已失效，请在客户端重新登录</p>";
+app.MapGet("/webapp", (string? token) =>
+{
+    lock (store)
+        return store.UserByToken(token ?? "") is not { } u ? WebApp(Expired)
+            : u.AuthStatus == 1 ? WebApp("<p>已实名认证</p>") : Form(token!, "请填写真实姓名和身份证号");
+});
+app.MapPost("/webapp", async (HttpRequest req) =>
+{
+    var f = await req.ReadFormAsync();
+    var token = f["token"].ToString();
+    lock (store)
+    {
+        if (store.UserByToken(token) is not { } u) return WebApp(Expired);
+        var err = Verify(u, f["realName"].ToString().Trim(), f["idCard"].ToString().Trim(), u.Mobile);
+        return err == null ? WebApp("<p>认证成功，请回到客户端重新登录</p>") : Form(token, err);
+    }
+});
 
 app.Run();
 return 0;

@@ -2,7 +2,6 @@
 // In-memory state standing in for the vendor's database: users, tokens, SMS codes, lines, the node table,
 // orders, work orders, uploaded files and WeChat scan sessions. Nothing is persisted.
 using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace ApiServer;
@@ -55,7 +54,6 @@ class Store
     // 1x1 white PNG, served as the blank image / QR code.
     public static readonly byte[] BlankPng = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
-    public static readonly byte[] DownloadBytes = Encoding.ASCII.GetBytes("stand-in download, not a real installer\n");
 
     public readonly List<User> Users = new();
     public readonly Dictionary<string, int> Tokens = new();            // token -> user id

@@ -62,7 +62,7 @@ static class View
 {
     public static object Login(User u, string token, string b) => new
     {
-        token, username = u.Username, mobile = u.Mobile, storeUrl = b + "/store", webappUrl = b + "/webapp",
+        token, username = u.Username, mobile = u.Mobile, storeUrl = b + "/store", webappUrl = b + "/webapp?token=" + token,
         serviceQQ = "800000000", serviceWx = "stub-service", serviceQQCode = b + "/static/blank.png",
         serviceCode = b + "/static/blank.png", serviceMobile = "400-000-0000", trueName = u.TrueName, cardNo = u.CardNo,
         hasSetPwd = u.Password.Length > 0 ? 1 : 0, authStatus = u.AuthStatus,
