@@ -127,6 +127,11 @@ namespace lorlatra.Tests
             Assert.True(Config.InfoConfig.reConnct);
             Assert.True(Config.InfoConfig.autoChangeIp);
             Assert.Equal(12, Config.InfoConfig.autoChangeIpTime);
+
+            // An empty config.yaml, as a cut-short save leaves it, keeps the settings in force.
+            File.WriteAllText("config.yaml", "");
+            Config.LoadConfig();
+            Assert.True(Config.InfoConfig.autoChangeIp);
         }
     }
 }

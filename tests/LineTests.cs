@@ -1,4 +1,5 @@
 using lorlatra.tools;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -54,6 +55,9 @@ namespace lorlatra.Tests
             var node = Config.provinceNode[0];
             Assert.Same(node, Config.FindCityNode(new SaveLineNode { Pid = node.provinceid, Cid = node.cityid, NN = node.nodecode }, Config.provinceNode));
 
+            // An empty favorite.yaml reads as no favourites.
+            File.WriteAllText("favorite.yaml", "");
+            Assert.Empty(FavoriteNodeList.NodeList());
             FavoriteNodeList.Add(node.cityid, node.provinceid, node.nodecode, node.lineType);
             Assert.True(FavoriteNodeList.IsIn(node.cityid, node.provinceid, node.nodecode, node.lineType));
             Assert.False(FavoriteNodeList.IsIn(node.cityid, node.provinceid, node.nodecode, 3 - node.lineType));

@@ -94,16 +94,15 @@ namespace lorlatra.tools
         // 从项目根目录加载yaml配置文件
         private static string _configPath = Directory.GetCurrentDirectory() + "\\config.yaml";
         /// <summary>
-        /// A missing file leaves the current InfoConfig untouched; an empty file can make the
-        /// deserializer yield null.
+        /// A missing or empty file leaves the current InfoConfig untouched.
         /// </summary>
         public static void LoadConfig()
         {
             if (!File.Exists(_configPath)) return;
 
-            var sr = File.OpenText(_configPath);
+            using var sr = File.OpenText(_configPath);
             var deserializer = new YamlDotNet.Serialization.Deserializer();
-            InfoConfig = deserializer.Deserialize<ConfigInfo>(sr);
+            InfoConfig = deserializer.Deserialize<ConfigInfo>(sr) ?? InfoConfig;
             sr.Close();
         }
 

@@ -72,10 +72,10 @@ namespace lorlatra.tools
                 return;
             };
 
-            var sr = File.OpenText(_configPath);
+            using var sr = File.OpenText(_configPath);
             var deserializer = new YamlDotNet.Serialization.Deserializer();
-            // An empty file can deserialize to null, leaving nodes null so later calls reload.
-            nodes = deserializer.Deserialize<List<FavoriteNode>>(sr);
+            // An empty file deserializes to null, which means no favourites.
+            nodes = deserializer.Deserialize<List<FavoriteNode>>(sr) ?? new List<FavoriteNode>();
             sr.Close();
         }
 
