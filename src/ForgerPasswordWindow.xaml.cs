@@ -48,10 +48,10 @@ namespace lorlatra
         private void YzmTimer_Tick(object sender, EventArgs e)
         {
             btnServerCode.Content = string.Format("{0}秒", yzmTimerCount--);
-            // The timer keeps running after reaching zero; if it runs on without a restart, the
-            // next ticks show 0秒, -1秒 and so on.
+            // At zero the timer stops, and the next successful send starts it again.
             if (yzmTimerCount <= 0)
             {
+                YzmTimer.Stop();
                 btnServerCode.Content ="发送验证码";
                 btnServerCode.IsEnabled = true;
 

@@ -68,7 +68,9 @@ namespace lorlatra
         {
             // Each row's button inherits that row's IpLineShow as its DataContext.
             var item = (IpLineShow)((Button)sender).DataContext;
-            // Not awaited; clicks on several rows can start several requests at once.
+            // Not awaited; the list stays disabled until the request fails, so only one line is
+            // selected.
+            lv.IsEnabled = false;
             CallServerAsync(item);   
         }
 
@@ -89,6 +91,7 @@ namespace lorlatra
             }
             else
             {
+                lv.IsEnabled = true;
                 AlertWindow.Show(result.msg, this);
             }
         }

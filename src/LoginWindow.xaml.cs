@@ -24,9 +24,9 @@ namespace lorlatra
         private System.Windows.Forms.Timer YzmTimer = new System.Windows.Forms.Timer();
         private LoadingWindow loadingWindow = new LoadingWindow();
         private int yzmTimerCount;
-        private Thread wxCheck;
+        private volatile Thread wxCheck;
         private string wxsid;
-        private bool isWxLogin;
+        private volatile bool isWxLogin;
 
         public LoginWindow()
         {
@@ -586,7 +586,9 @@ namespace lorlatra
 
         private async void wxCheckDo()
         {
-            while (isWxLogin)
+            // A poller replaced by a newer one stops, so only one polls at a time.
+            var self = Thread.CurrentThread;
+            while (isWxLogin && self == wxCheck)
             {
                 try
                 {
@@ -670,6 +672,7 @@ namespace lorlatra
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            isWxLogin = false;
             endwxCheckDo();
         }
     }

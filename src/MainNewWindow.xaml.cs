@@ -95,8 +95,8 @@ namespace lorlatra
                 }
             };
 
-            // Static event: the subscription keeps this window reachable, so the finalizer that
-            // removes it cannot run while it stays subscribed.
+            // Static event: the subscription keeps this window reachable, so Window_Closed removes
+            // it.
             Config.SelectIpDataChanged += Config_SelectIpDataChanged;
         }
 
@@ -294,6 +294,7 @@ namespace lorlatra
                 Config.SaveConfig();
             }
 
+            Config.SelectIpDataChanged -= Config_SelectIpDataChanged;
             CloseIcon();
         }
 

@@ -661,7 +661,7 @@ namespace lorlatra
         {
             await Task.Run(() =>
             {
-                var process = new Process()
+                using var process = new Process()
                 {
                     StartInfo =
                     {
@@ -675,9 +675,12 @@ namespace lorlatra
                 };
                 process.Start();
                 // The command runs through cmd.exe's standard input, followed by "exit" so the
-                // shell terminates. Output is redirected but never read.
+                // shell terminates. Its output is read and dropped, so a full pipe can't block it.
+                process.BeginErrorReadLine();
                 process.StandardInput.WriteLine(cmd);
                 process.StandardInput.WriteLine("exit");
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
             });
         }
 
