@@ -83,12 +83,12 @@ namespace lorlatra.newPage
 
         private async Task loadVersionAsync()
         {
-            // When the request fails the alert is shown, yet execution continues and reads v.data
-            // below.
+            // When the request fails the alert is shown and the shown status stays as it was.
             var v = await new ExeVersion().PostDataAsync();
             if (v.isFail)
             {
                 AlertWindow.Show(v.msg,Window.GetWindow(this));
+                return;
             }
             FileVersionInfo f = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             var vv = f.FileVersion;

@@ -139,7 +139,10 @@ namespace lorlatra.newPage
         async Task CreateWorkOrderAsync(string title, string content, string contactInfo, int contactType)
         {
             btSumbit.IsEnabled = false;
-            foreach (var image in imageItems)
+            // The images as they stand at submit are sent; the list may change while an upload is
+            // awaited.
+            var images = imageItems.ToList();
+            foreach (var image in images)
             {
                 // An image that already has a ServerUrl is not uploaded again. After a failed
                 // attempt, a retry sends only the files that are still missing.
@@ -159,7 +162,7 @@ namespace lorlatra.newPage
                 }
             }
             // Server URLs are sent in the same order as the images appear in the list.
-            DataBase<object> result1 = await new WorkOrderCreate { title = title, content = content, contact = contactInfo, contactType = contactType, images = imageItems.Select(x => x.ServerUrl).ToList() }.PostDataAsync();
+            DataBase<object> result1 = await new WorkOrderCreate { title = title, content = content, contact = contactInfo, contactType = contactType, images = images.Select(x => x.ServerUrl).ToList() }.PostDataAsync();
             btSumbit.IsEnabled = true;
             if (result1.isSucess)
             {

@@ -23,6 +23,8 @@ namespace lorlatra.newPage
                 if (y.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
                     DragMove();
             };
+            // A countdown still running stops with the window.
+            Closed += (x, y) => YzmTimer.Stop();
         }
 
         private void Window_Loaded(object sender, System.Windows.RoutedEventArgs e)

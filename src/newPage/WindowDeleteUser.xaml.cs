@@ -29,8 +29,11 @@ namespace lorlatra.newPage
         private async Task DeleteUser()
         {
             DataBase <object> d = await new DelUser().PostDataAsync();
-            // The server message is shown whatever the result.
-            AlertWindow.Show(d.msg, GetWindow(this));
+            // The server message is shown once, whatever the result.
+            if (d.isFail)
+            {
+                AlertWindow.Show(d.msg, GetWindow(this));
+            }
             if (d.isSucess)
             {
                 AlertWindow.Show(d.msg, GetWindow(this));

@@ -158,12 +158,12 @@ namespace lorlatra.page
             if (needCallWindow)
             {
                 // This polls until the page is hosted in a MainNewWindow, then tells the window
-                // that loading has finished.
+                // that loading has finished. The wait yields the UI thread, which hosts the page.
                 MainNewWindow main = null;
                 while (main == null)
                 {
                     main = (MainNewWindow)Window.GetWindow(this);
-                    Thread.Sleep(100);
+                    await Task.Delay(100);
                 }
                 main.SetLoaded();
             }
@@ -261,6 +261,15 @@ namespace lorlatra.page
             }
             if (selectCity != null)
             {
+                // Tracked as its line type's selection, so a later click clears it.
+                if (selectCity.lineType == 2)
+                {
+                    selectGaosu = selectCity;
+                }
+                else
+                {
+                    selectPutong = selectCity;
+                }
                 ((MainNewWindow)Window.GetWindow(this)).SetSelectCity(selectCity);
             }
             // The list is rebuilt on each load, so handlers are attached to the new objects only.
