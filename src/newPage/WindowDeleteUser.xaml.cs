@@ -30,13 +30,9 @@ namespace lorlatra.newPage
         {
             DataBase <object> d = await new DelUser().PostDataAsync();
             // The server message is shown once, whatever the result.
-            if (d.isFail)
-            {
-                AlertWindow.Show(d.msg, GetWindow(this));
-            }
+            AlertWindow.Show(d.msg, GetWindow(this));
             if (d.isSucess)
             {
-                AlertWindow.Show(d.msg, GetWindow(this));
                 // Tells the ShowDialog caller that the account was deleted. Setting it also closes
                 // the window.
                 this.DialogResult = true;
