@@ -35,7 +35,7 @@ using System.Security.Cryptography;
 namespace lorlatra
 {
     /// <summary>
-    /// MainWindow.xaml 的交互逻辑
+    /// MainNewWindow.xaml 的交互逻辑
     /// </summary>
     public partial class MainNewWindow : Window
     {
@@ -50,7 +50,7 @@ namespace lorlatra
         /// Drives both the click handling in Connect and the UI in ConnectSet; read from the
         /// transfer thread and from network-test continuations as well as the UI thread.
         /// </summary>
-        public ConnectState connected;
+        public ConnectState connectState;
         private Thread transferUpdateThread;
         /// <summary>
         /// Volatile because tailTransfer polls it on its own thread; Window_Closing clears it
@@ -64,12 +64,12 @@ namespace lorlatra
         /// </summary>
         private bool isFirstClose = true;
 
-        static readonly string userDirectory = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+        static readonly string exeDirectory = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
         /// <summary>
         /// The tunnel config is written here on connect and deleted on disconnect and on final
         /// close, so it holds the private key only while a tunnel may be up.
         /// </summary>
-        internal static readonly string configFile = System.IO.Path.Combine(userDirectory, "tmp.conf");
+        internal static readonly string configFile = System.IO.Path.Combine(exeDirectory, "tmp.conf");
 
         IpListBack lineInfo = Config.SelectIpData;
 
@@ -153,7 +153,7 @@ namespace lorlatra
                 };
 
                 // 当用户点击图标时显示窗口
-                notifyIcon.MouseClick += OnNotifyIconDoubleClick;
+                notifyIcon.MouseClick += OnNotifyIconClick;
                 // Tray menu: logout returns to the login window, close really ends the main
                 // window; both go through CloseMainWindow so the tunnel is removed.
                 notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu();
@@ -167,7 +167,7 @@ namespace lorlatra
         }
 
         // 点击图标后显示窗口
-        private void OnNotifyIconDoubleClick(object? sender, System.Windows.Forms.MouseEventArgs e)
+        private void OnNotifyIconClick(object? sender, System.Windows.Forms.MouseEventArgs e)
         {
             this.Show();
             this.Activate();
@@ -213,7 +213,7 @@ namespace lorlatra
         {
             InitShow();
             InitIcon();
-            SetVerionShow();
+            SetVersionShow();
 
             frame.Navigate(new PageMainNew());
 
@@ -236,7 +236,7 @@ namespace lorlatra
 
         private void HeartBeatTimer_Tick(object? sender, EventArgs e)
         {
-            if (this.connected == ConnectState.connected)
+            if (this.connectState == ConnectState.connected)
             {
                 var x = new HeartBeat();
                 // Seconds since the tunnel came up; vpnStartTime is reset on each successful
@@ -275,7 +275,7 @@ namespace lorlatra
             spConnect.Visibility = Visibility.Hidden;
         }
 
-        private void SetVerionShow()
+        private void SetVersionShow()
         {
             var version = Assembly.GetExecutingAssembly().GetName().Version;
 
@@ -342,7 +342,7 @@ namespace lorlatra
 
         public void SetLoaded()
         {
-            this.connected = ConnectState.disconnect;
+            this.connectState = ConnectState.disconnect;
             ConnectSet();
         }
 
@@ -422,20 +422,20 @@ namespace lorlatra
         /// </summary>
         private async Task Connect()
         {
-            if (this.connected == ConnectState.loadding)
+            if (this.connectState == ConnectState.loadding)
             {
                 AlertWindow.Show("正在初始化，请稍后", this);
 
                 return;
             }
 
-            if (this.connected == ConnectState.connecting || this.connected == ConnectState.disconnecting)
+            if (this.connectState == ConnectState.connecting || this.connectState == ConnectState.disconnecting)
             {
                 return;
             }
-            else if (this.connected == ConnectState.connected)
+            else if (this.connectState == ConnectState.connected)
             {
-                this.connected = ConnectState.disconnecting;
+                this.connectState = ConnectState.disconnecting;
 
                 ConnectSet();
 
@@ -452,7 +452,7 @@ namespace lorlatra
                     }
                 });
 
-                this.connected = ConnectState.disconnect;
+                this.connectState = ConnectState.disconnect;
 
                 ConnectSet();
 
@@ -488,13 +488,13 @@ namespace lorlatra
 
                 // Marked connecting before the server call, so repeat clicks return early while it
                 // runs; the UI is updated only after the call succeeds.
-                this.connected = ConnectState.connecting;
+                this.connectState = ConnectState.connecting;
 
                 // 调用开始接口
                 var startR = await new BeforeConnect() { linename = Config.SelectIpData.username }.PostDataAsync();
                 if (startR.isFail)
                 {
-                    this.connected = ConnectState.disconnect;
+                    this.connectState = ConnectState.disconnect;
 
                     ConnectSet();
                     // 提示错误
@@ -505,7 +505,7 @@ namespace lorlatra
                 }
                 else if (startR.data.is_available != 1)
                 {
-                    this.connected = ConnectState.disconnect;
+                    this.connectState = ConnectState.disconnect;
 
                     ConnectSet();
 
@@ -533,7 +533,7 @@ namespace lorlatra
                         if (!await ChangeTheIpAsync(false, selectCityNode.cityid, selectCityNode.provinceid, selectCityNode.lineType, selectCityNode.nodecode))
                         {
                             // 切换线路失败， 错误提示已经在上面写了。
-                            this.connected = ConnectState.disconnect;
+                            this.connectState = ConnectState.disconnect;
                             ConnectSet();
                             return;
                         }
@@ -552,7 +552,7 @@ namespace lorlatra
                         Service.Add(configFile, true);
                     });
 
-                    this.connected = ConnectState.connected;
+                    this.connectState = ConnectState.connected;
 
                     // Started before the final ConnectSet, which would stop the timer again if the
                     // state were not connected.
@@ -573,7 +573,7 @@ namespace lorlatra
                 catch (Exception x)
                 {
                     AlertWindow.Show(x.Message, this);
-                    this.connected = ConnectState.disconnect;
+                    this.connectState = ConnectState.disconnect;
                     try
                     {
                         File.Delete(configFile);
@@ -619,7 +619,7 @@ namespace lorlatra
 
         private void ConnectSet()
         {
-            switch (this.connected)
+            switch (this.connectState)
             {
                 case ConnectState.loadding:
                     tbState.Text = "正在初始化...";
@@ -665,7 +665,7 @@ namespace lorlatra
             }
 
             // Any state other than connected also stops the auto IP change timer.
-            if (this.connected != ConnectState.connected)
+            if (this.connectState != ConnectState.connected)
             {
                 // 如果不是链接状态，就需要关闭定时切换IP的功能
                 StopAutoChangeIp();
@@ -699,7 +699,7 @@ namespace lorlatra
             Adapter? adapter = null;
             while (threadsRunning)
             {
-                if (this.connected != ConnectState.connected)
+                if (this.connectState != ConnectState.connected)
                 {
                     try
                     {
@@ -823,7 +823,7 @@ namespace lorlatra
                 return;
             }
 
-            if (connected == ConnectState.connected)
+            if (connectState == ConnectState.connected)
             {
                 ChangeTheIpAsync(true, selectCityNode.cityid, selectCityNode.provinceid, selectCityNode.lineType, selectCityNode.nodecode);
             }
@@ -921,7 +921,7 @@ namespace lorlatra
                     {
                         //网络不正常， 切换IP
 
-                        if (t.Result.runGuid == runGuid && connected == ConnectState.connected)
+                        if (t.Result.runGuid == runGuid && connectState == ConnectState.connected)
                         {
                             if (Config.InfoConfig.reConnct)
                             {
@@ -959,7 +959,7 @@ namespace lorlatra
 
         private void Setting_Click(object sender, MouseButtonEventArgs e)
         {
-            if (this.connected == ConnectState.loadding)
+            if (this.connectState == ConnectState.loadding)
             {
                 return;
             }
@@ -976,7 +976,7 @@ namespace lorlatra
         /// </summary>
         public void ChangeSaveData()
         {
-            if (connected != ConnectState.connected)
+            if (connectState != ConnectState.connected)
             {
                 return;
             }

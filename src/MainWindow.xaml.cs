@@ -37,7 +37,7 @@ namespace lorlatra
         /// </summary>
         IpListBack SelectLine; // 选择的线路
         /// <summary>
-        /// This holds the lowest-sort server returned by GetConnnetServerInfoAsync. ConnectClick
+        /// This holds the lowest-sort server returned by GetConnectServerInfoAsync. ConnectClick
         /// refuses to proceed while it is null.
         /// </summary>
         ServerListBack ServerConnectInfo;
@@ -84,7 +84,7 @@ namespace lorlatra
                 tbTime.ToolTip = SelectLine.endTime;
                 // This is not awaited. The connect button is enabled before the server info has
                 // arrived, and ConnectClick handles the null case.
-                GetConnnetServerInfoAsync();
+                GetConnectServerInfoAsync();
                 btnConnect.IsEnabled = true;
             }
         }
@@ -255,7 +255,7 @@ namespace lorlatra
                     Visible = true
                 };
                 // Any click on the icon, single or double, restores the window.
-                this.notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(OnNotifyIconDoubleClick);
+                this.notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(OnNotifyIconClick);
                 this.notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu();
                 // This is the only tray path that sets CloseByUser, so it is the one that truly
                 // exits.
@@ -287,7 +287,7 @@ namespace lorlatra
             }
         }
 
-        private void OnNotifyIconDoubleClick(object sender, EventArgs e)
+        private void OnNotifyIconClick(object sender, EventArgs e)
         {
             this.Show();
             this.Activate();
@@ -357,7 +357,7 @@ namespace lorlatra
             Tools.OpenWeb(Config.LoginData.webappUrl);
         }
 
-        private async Task GetConnnetServerInfoAsync()
+        private async Task GetConnectServerInfoAsync()
         {
             var serverList = new ServerList();
             serverList.ServerType = InfoConfig.isHigh;
@@ -537,7 +537,7 @@ namespace lorlatra
                 runIp.Text = SelectLine.ip;
                 if (needConnect)
                 {
-                    connetVpn();
+                    connectVpn();
                 }
                 else
                 {
@@ -547,7 +547,7 @@ namespace lorlatra
 
         }
 
-        private void Not_Connetc_Click(object sender, RoutedEventArgs e)
+        private void Not_Connect_Click(object sender, RoutedEventArgs e)
         {
             if (!vpnStartTime.HasValue) return;
             Service.Remove(MainNewWindow.configFile, true);
@@ -632,7 +632,7 @@ namespace lorlatra
             await cmd.PostDataAsync();
         }
 
-        private void connetVpn()
+        private void connectVpn()
         {
             try
             {

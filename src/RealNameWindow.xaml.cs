@@ -59,14 +59,14 @@ namespace lorlatra
             }
 
            var entity= new AuthEntity() { realName=tbName.Text,idCard=tbSfz.Text,mobile=tbPhone.Text};
-            postDate(entity);
+            postData(entity);
         }
 
         /// <summary>
         /// DialogResult becomes true only when the server accepts the data. On failure the window
         /// stays open and shows the returned message.
         /// </summary>
-        private async Task postDate(AuthEntity auth)
+        private async Task postData(AuthEntity auth)
         {
             var t = await auth.PostDataAsync();
             if (t.isSucess)

@@ -73,7 +73,7 @@ namespace lorlatra.newPage
         {
             //判断是否已连接
             MainNewWindow mainWindow = (MainNewWindow)Window.GetWindow(this);
-            if (mainWindow.connected == ConnectState.connected)
+            if (mainWindow.connectState == ConnectState.connected)
             {
                 AlertWindow.Show("请先断开连接", Window.GetWindow(this));
                 return;

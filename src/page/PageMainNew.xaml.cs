@@ -34,7 +34,7 @@ namespace lorlatra.page
     {
         /// <summary>
         /// The last selected item in each view (standard, high-speed, favourites) is kept so
-        /// RestSelectCity can re-highlight it when the view changes.
+        /// ResetSelectCity can re-highlight it when the view changes.
         /// </summary>
         ProvinceNodeListBack selectPutong;
         ProvinceNodeListBack selectGaosu;
@@ -57,7 +57,7 @@ namespace lorlatra.page
             DataContext = this;
             // Neither load is awaited, so the constructor goes on while both requests run.
             LoadNodeCategoryList();
-            LoadProvinceNodeList1(true);
+            LoadProvinceNodeList(true);
             cityViewSource.IsLiveGroupingRequested = true;
             cityViewSource.Filter += ViewSource_Filter;
             cityViewSource.GroupDescriptions.Add(new PropertyGroupDescription("provincename"));
@@ -89,7 +89,7 @@ namespace lorlatra.page
                     // case-sensitive.
                     if (!string.IsNullOrWhiteSpace(searchText))
                     {
-                        // cityname already holds the node name (see LoadProvinceNodeList1), so the
+                        // cityname already holds the node name (see LoadProvinceNodeList), so the
                         // search also matches node names.
                         if (!city.cityname.Contains(searchText)&& !city.provincename.Contains(searchText))
                         {
@@ -147,7 +147,7 @@ namespace lorlatra.page
             }
 
         }
-        async Task LoadProvinceNodeList1(bool needCallWindow)
+        async Task LoadProvinceNodeList(bool needCallWindow)
         {
             DataBase<List<ProvinceNodeListBack>> list = await new ProvinceNodeList() { LineId = Config.SelectIpData!.id }.PostDataAsync();
             if (list.isFail)
@@ -392,7 +392,7 @@ namespace lorlatra.page
                     Config.SelectIpDataByName(Config.SelectIpData.username);
                     // This is set before reloading so the filter and counts use the new line type.
                     lineType = intype;
-                    await LoadProvinceNodeList1(true);
+                    await LoadProvinceNodeList(true);
                 }
             }
             else
@@ -405,7 +405,7 @@ namespace lorlatra.page
 
         private void Refresh_Line_Click(object sender, MouseButtonEventArgs e)
         {
-            LoadProvinceNodeList1(false);
+            LoadProvinceNodeList(false);
 
         }
         void Favorite_Click(object sender, MouseButtonEventArgs e)
@@ -472,7 +472,7 @@ namespace lorlatra.page
         /// This clears all highlights, then re-highlights and reports the selection belonging to
         /// the current view. The selection reported may be null.
         /// </summary>
-        void RestSelectCity()
+        void ResetSelectCity()
         {
             if (selectGaosu != null)
             {
@@ -524,7 +524,7 @@ namespace lorlatra.page
             // alone.
             isFavorite = cbshouchang.IsChecked == true? true:false;
             SetCityShowList();
-            RestSelectCity();
+            ResetSelectCity();
 
         }
 
