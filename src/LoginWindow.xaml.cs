@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -102,15 +101,15 @@ namespace lorlatra
                 return;
             }
 
-            string ls = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
+            string localVersion = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
 
-            if (back.data.versioncode != ls)
+            if (back.data.versioncode != localVersion)
             {
                 loadingWindow.Close();
                 if (back.data.forceupdate == 1)
                 {
-                    var ss = AlertWindow.Show("升级提示", "本机当前版本：" + ls + "，\n服务器版本：" + back.data.versioncode + "。\n需要更新以后才能使用软件，点击确认更新，点击取消退出程序", null, true);
-                    if (ss == false || ss == null)
+                    var result = AlertWindow.Show("升级提示", "本机当前版本：" + localVersion + "，\n服务器版本：" + back.data.versioncode + "。\n需要更新以后才能使用软件，点击确认更新，点击取消退出程序", null, true);
+                    if (result == false || result == null)
                     {
                         this.Close();
                     }
@@ -120,8 +119,8 @@ namespace lorlatra
                         {
                             downUrl = back.data.fileUrl
                         };
-                        ss = wnd.ShowDialog();
-                        if (ss == false || ss == null)
+                        result = wnd.ShowDialog();
+                        if (result == false || result == null)
                         {
                             this.Close();
                         }
@@ -129,8 +128,8 @@ namespace lorlatra
                 }
                 else
                 {
-                    var ss = AlertWindow.Show("升级提示", "有可用的更新，\n本机当前版本：" + ls + "，\n服务器版本：" + back.data.versioncode + "，\n点击确认更新，点击取消忽略更新", null, true);
-                    if (ss == false || ss == null)
+                    var result = AlertWindow.Show("升级提示", "有可用的更新，\n本机当前版本：" + localVersion + "，\n服务器版本：" + back.data.versioncode + "，\n点击确认更新，点击取消忽略更新", null, true);
+                    if (result == false || result == null)
                     {
                         AutoLogin();
                     }
@@ -165,15 +164,15 @@ namespace lorlatra
             {
                 try
                 {
-                    string ss = Config.InfoConfig.tokenInfo;
+                    string tokenInfo = Config.InfoConfig.tokenInfo;
 
-                    if (string.IsNullOrEmpty(ss))
+                    if (string.IsNullOrEmpty(tokenInfo))
                     {
                         CloseLoadingAndShow();
                     }
                     else
                     {
-                        var loginData = LoginDataBack.Decode(ss);
+                        var loginData = LoginDataBack.Decode(tokenInfo);
 
                         if (loginData == null)
                         {
@@ -432,7 +431,7 @@ namespace lorlatra
 
         private void tbYzm_PreviewKeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return || e.Key == Key.Return)
+            if (e.Key == Key.Return)
             {
                 LoginClick(btnLogin, null);
             }
@@ -440,10 +439,8 @@ namespace lorlatra
 
         private void Phone_login_Click(object sender, MouseButtonEventArgs e)
         {
-            object resttleBtn1 = FindResource("textLinkLogin1");
-            object resttleBtn2 = FindResource("textLinkLogin2");
-            Style s1 = resttleBtn1 as Style;
-            Style s2 = resttleBtn2 as Style;
+            Style s1 = FindResource("textLinkLogin1") as Style;
+            Style s2 = FindResource("textLinkLogin2") as Style;
             spPhone.Visibility = Visibility.Visible;
             spName.Visibility = Visibility.Collapsed;
             tbLoginTypePhone.Style = s1;
@@ -458,10 +455,8 @@ namespace lorlatra
 
         private void Zhanghao_login_Click(object sender, MouseButtonEventArgs e)
         {
-            object resttleBtn1 = FindResource("textLinkLogin1");
-            object resttleBtn2 = FindResource("textLinkLogin2");
-            Style s1 = resttleBtn1 as Style;
-            Style s2 = resttleBtn2 as Style;
+            Style s1 = FindResource("textLinkLogin1") as Style;
+            Style s2 = FindResource("textLinkLogin2") as Style;
             spPhone.Visibility = Visibility.Collapsed;
             spName.Visibility = Visibility.Visible;
             tbLoginTypePhone.Style = s2;

@@ -238,14 +238,14 @@ namespace lorlatra
         {
             if (this.connectState == ConnectState.connected)
             {
-                var x = new HeartBeat();
+                var heart = new HeartBeat();
                 // Seconds since the tunnel came up; vpnStartTime is reset on each successful
                 // connect.
-                x.seconds = (int)DateTime.Now.Subtract(vpnStartTime).TotalSeconds;
+                heart.seconds = (int)DateTime.Now.Subtract(vpnStartTime).TotalSeconds;
 
-                x.lineid = Config.SelectIpData.id;
+                heart.lineid = Config.SelectIpData.id;
 
-                x.PostDataAsync();
+                heart.PostDataAsync();
 
                 // 判断是否过期
 
@@ -518,16 +518,16 @@ namespace lorlatra
                 ConnectSet();
 
                 // 开始连接前，先做下切换线路，如果不用做一次，按照列表的默认线路连接
-                var cc = Config.InfoConfig;
+                var info = Config.InfoConfig;
                 // The line is switched on the server only when the chosen node differs from the
                 // saved one; a failure has already been reported inside ChangeTheIpAsync.
                 if (selectCityNode != null)
                 {
                     // 判断是否切换IP
-                    if (cc.cityId != selectCityNode.cityid ||
-                        cc.provinceId != selectCityNode.provinceid ||
-                        cc.lineType != selectCityNode.lineType ||
-                        cc.nodecode != selectCityNode.nodecode
+                    if (info.cityId != selectCityNode.cityid ||
+                        info.provinceId != selectCityNode.provinceid ||
+                        info.lineType != selectCityNode.lineType ||
+                        info.nodecode != selectCityNode.nodecode
                        )
                     {
                         if (!await ChangeTheIpAsync(false, selectCityNode.cityid, selectCityNode.provinceid, selectCityNode.lineType, selectCityNode.nodecode))
@@ -592,16 +592,12 @@ namespace lorlatra
 
         private async Task CallVpnSuccess()
         {
-            var resResult = new ConnectResult() { linename = Config.SelectIpData.username, result = 1, message = "" };
-
-            var result = await resResult.PostDataAsync();
+            await new ConnectResult() { linename = Config.SelectIpData.username, result = 1, message = "" }.PostDataAsync();
         }
 
         private async Task CallVpnDisconnect()
         {
-            var resResult = new DisconnectResult() { linename = Config.SelectIpData.username };
-
-            var result = await resResult.PostDataAsync();
+            await new DisconnectResult() { linename = Config.SelectIpData.username }.PostDataAsync();
         }
 
         internal static string generateNewConfig()
@@ -610,11 +606,9 @@ namespace lorlatra
 
             // Builds a WireGuard-style config with a /24 address, fixed DNS servers and the line's
             // peer endpoint; the placeholders map in order to the arguments.
-            string conString = string.Format("[Interface]\r\nPrivateKey = {0}\r\nAddress = {1}/24\r\nDNS = 223.5.5.5, 223.6.6.6\r\n\r\n[Peer]\r\nPublicKey = {2}\r\nEndpoint = {3}:{4}\r\nAllowedIPs = {5}\r\n",
+            return string.Format("[Interface]\r\nPrivateKey = {0}\r\nAddress = {1}/24\r\nDNS = 223.5.5.5, 223.6.6.6\r\n\r\n[Peer]\r\nPublicKey = {2}\r\nEndpoint = {3}:{4}\r\nAllowedIPs = {5}\r\n",
                 s.clientPrivatekey, s.lanIp, s.serverPublickey, s.serverName, s.serverPort, s.allowsIps
                 );
-
-            return conString;
         }
 
         private void ConnectSet()
@@ -837,14 +831,12 @@ namespace lorlatra
         /// </summary>
         private async Task<bool> ChangeTheIpAsync(bool needTestNet, int cityid, int provinceId, int lineType, string nodecode, bool isOneCity = false)
         {
-            var lb = Config.SelectIpData;
-
             var changeR = new ChangeIP();
             changeR.cityid = cityid;
             changeR.provinceid = provinceId;
             changeR.lineSpeed = lineType;
             changeR.nodecode = nodecode;
-            changeR.lineid = lb.id;
+            changeR.lineid = Config.SelectIpData.id;
 
             // 如果是网络断开，重新连接，需要用原来区域重新连接
             if (isOneCity)
@@ -925,13 +917,13 @@ namespace lorlatra
                         {
                             if (Config.InfoConfig.reConnct)
                             {
-                                var vv = Config.InfoConfig;
-                                var x1 = (int)vv.cityId!;
-                                var x2 = (int)vv.provinceId!;
-                                var x3 = (int)vv.lineType!;
-                                var x4 = vv.nodecode!;
+                                var info = Config.InfoConfig;
+                                var cityId = (int)info.cityId!;
+                                var provinceId = (int)info.provinceId!;
+                                var lineType = (int)info.lineType!;
+                                var nodecode = info.nodecode!;
 
-                                Application.Current.Dispatcher.Invoke(() => ChangeTheIpAsync(true, x1, x2, x3, x4, true));
+                                Application.Current.Dispatcher.Invoke(() => ChangeTheIpAsync(true, cityId, provinceId, lineType, nodecode, true));
                             }
                             else
                             {
@@ -1026,13 +1018,9 @@ namespace lorlatra
         {
             // The nullable settings are cast without a check, so they must have been set before
             // the timer fires.
-            var vv = Config.InfoConfig;
-            var x1 = (int)vv.cityId!;
-            var x2 = (int)vv.provinceId!;
-            var x3 = (int)vv.lineType!;
-            var x4 = vv.nodecode!;
+            var info = Config.InfoConfig;
 
-            ChangeTheIpAsync(true, x1, x2, x3, x4);
+            ChangeTheIpAsync(true, (int)info.cityId!, (int)info.provinceId!, (int)info.lineType!, info.nodecode!);
         }
 
         private void KeFu_Click(object sender, MouseButtonEventArgs e)

@@ -18,7 +18,6 @@ using lorlatra.Tunnel;
 using lorlatra.tools;
 using lorlatra.uc;
 using Newtonsoft.Json;
-using static System.Net.WebRequestMethods;
 using static lorlatra.tools.Config;
 using Application = System.Windows.Application;
 using Timer = System.Windows.Forms.Timer;
@@ -167,12 +166,12 @@ namespace lorlatra
             // An endTime that does not parse gives an empty string rather than an error.
             if (DateTime.TryParse(SelectLine.endTime, out end))
             {
-                var end1 = end - DateTime.Now;
-                if (end1.TotalSeconds > 0)
+                var left = end - DateTime.Now;
+                if (left.TotalSeconds > 0)
                 {
                     // Days and Hours are the TimeSpan components, not totals. For example, 1.5
                     // days left shows as 1 day, 12 hours and 0 minutes.
-                    return $"剩余{end1.Days}天{end1.Hours}小时{end1.Minutes}分";
+                    return $"剩余{left.Days}天{left.Hours}小时{left.Minutes}分";
                 }
                 else
                 {
@@ -440,22 +439,22 @@ namespace lorlatra
             }
             // Any other value means the line is in use. Forcing it offline needs the user's
             // confirmation.
-            var r = AlertWindow.Show("提示", "当前线路已被占用在线，是否强制下线后连接？", this, true);
-            if (r != true)
+            var confirm = AlertWindow.Show("提示", "当前线路已被占用在线，是否强制下线后连接？", this, true);
+            if (confirm != true)
             {
                 btnConnect.IsEnabled = true;
                 return;
             }
             var disline = new DisConnectLine { lineid = SelectLine.id };
-            var rr = await disline.PostDataAsync();
-            if (rr.isFail)
+            var disResult = await disline.PostDataAsync();
+            if (disResult.isFail)
             {
                 btnConnect.IsEnabled = true;
                 return;
             }
             // A request that succeeds still has to return 1, or the forced disconnect counts as
             // failed.
-            if (rr.data != 1)
+            if (disResult.data != 1)
             {
                 AlertWindow.Show("强制下线失败，请重试！或者切换线路/联系售后处理", this);
                 btnConnect.IsEnabled = true;

@@ -68,15 +68,15 @@ namespace lorlatra
         /// </summary>
         private async Task postData(AuthEntity auth)
         {
-            var t = await auth.PostDataAsync();
-            if (t.isSucess)
+            var result = await auth.PostDataAsync();
+            if (result.isSucess)
             {
                 DialogResult = true;
                 Close();
             }
             else
             {
-                AlertWindow.Show(t.msg,this);
+                AlertWindow.Show(result.msg,this);
             }
         }
     }

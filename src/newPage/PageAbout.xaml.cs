@@ -84,18 +84,17 @@ namespace lorlatra.newPage
         private async Task loadVersionAsync()
         {
             // When the request fails the alert is shown and the shown status stays as it was.
-            var v = await new ExeVersion().PostDataAsync();
-            if (v.isFail)
+            var back = await new ExeVersion().PostDataAsync();
+            if (back.isFail)
             {
-                AlertWindow.Show(v.msg,Window.GetWindow(this));
+                AlertWindow.Show(back.msg,Window.GetWindow(this));
                 return;
             }
-            FileVersionInfo f = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            var vv = f.FileVersion;
+            var localVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
             // A plain string comparison: any mismatch, newer or older, is reported as an available
             // update.
-            if (v.data.versioncode!= vv)
+            if (back.data.versioncode!= localVersion)
             {
                 tbUpInfo.Text = $"有可用的更新，请重启软件更新。";
             }

@@ -27,14 +27,14 @@ namespace lorlatra.newPage
             lineShow.Clear();
             foreach (var item in Config.IpListData)
             {
-                IpLineShow a = new IpLineShow { Name = item.username, EndTime = item.endTime, LineId = item.id };
+                IpLineShow lineItem = new IpLineShow { Name = item.username, EndTime = item.endTime, LineId = item.id };
                 // This is a reference comparison, so a line is only marked when
                 // Config.SelectIpData is the very same object taken from Config.IpListData.
                 if (item == Config.SelectIpData)
                 {
-                    a.IsSelect = true;
+                    lineItem.IsSelect = true;
                 }
-                lineShow.Add(a);
+                lineShow.Add(lineItem);
             }
         }
 

@@ -54,9 +54,9 @@ namespace lorlatra.newPage
             // With no replies, the reply text and reply image list are left empty and unbound.
             if (result.data.Replies.Count > 0)
             {
-                WorkOrderRepliesEntity replie = result.data.Replies[0];
-                tbReply.Text = replie.Content;
-                foreach (string img in replie.Images)
+                WorkOrderRepliesEntity reply = result.data.Replies[0];
+                tbReply.Text = reply.Content;
+                foreach (string img in reply.Images)
                 {
                     imageItemsReply.Add(new ImageItem { Url = img });
                 }

@@ -9,17 +9,12 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using System.Windows.Media.Media3D;
 using lorlatra.tools;
 using lorlatra.uc;
 using Path = System.IO.Path;
 using File = System.IO.File;
 using Newtonsoft.Json;
-using static System.Linq.Queryable;
-using static System.Runtime.CompilerServices.RuntimeHelpers;
-using System.CodeDom;
 using lorlatra.newPage;
-using static System.Net.Mime.MediaTypeNames;
 using Image = System.Windows.Controls.Image;
 using static lorlatra.tools.Tools;
 using Window = System.Windows.Window;
@@ -71,7 +66,7 @@ namespace lorlatra.page
             {
                 // On a high-speed line, switching back to standard is only allowed when the line
                 // has a test line (isTestLine == 1).
-                cb1.IsEnabled = Config.SelectIpData.isTestLine == 1 ? true : false;
+                cb1.IsEnabled = Config.SelectIpData.isTestLine == 1;
                 cb1.IsChecked = false;
                 cb2.IsChecked = true;
                 lineType = 2;
@@ -337,11 +332,11 @@ namespace lorlatra.page
             if (isGuoQi)
             {
                 // The buttons are reset to the line's actual speed, undoing the click.
-                cb1.IsChecked = Config.SelectIpData.lineSpeed == 1 ? true : false;
-                cb2.IsChecked = Config.SelectIpData.lineSpeed == 2 ? true : false;
-                var x = AlertWindow.Show("您的订单已过期,需要购买?", Window.GetWindow(this), "确认", "取消");
+                cb1.IsChecked = Config.SelectIpData.lineSpeed == 1;
+                cb2.IsChecked = Config.SelectIpData.lineSpeed == 2;
+                var result = AlertWindow.Show("您的订单已过期,需要购买?", Window.GetWindow(this), "确认", "取消");
 
-                if (x == true && Config.LoginData != null)
+                if (result == true && Config.LoginData != null)
                 {
                     Tools.OpenWeb(Config.LoginData.storeUrl);
                 }
@@ -358,8 +353,8 @@ namespace lorlatra.page
                 {
                     if (cb2.IsChecked == true)
                     {
-                        var x = AlertWindow.Show("请升级后才能使用高速模式", Window.GetWindow(this));
-                        if (x == true && Config.LoginData != null)
+                        var result = AlertWindow.Show("请升级后才能使用高速模式", Window.GetWindow(this));
+                        if (result == true && Config.LoginData != null)
                         {
                             Tools.OpenWeb(Config.LoginData.storeUrl);
                         }
@@ -397,8 +392,8 @@ namespace lorlatra.page
             }
             else
             {
-                cb1.IsChecked = Config.SelectIpData.lineSpeed == 1 ? true : false;
-                cb2.IsChecked = Config.SelectIpData.lineSpeed == 2 ? true : false;
+                cb1.IsChecked = Config.SelectIpData.lineSpeed == 1;
+                cb2.IsChecked = Config.SelectIpData.lineSpeed == 2;
                 AlertWindow.Show(itemList.msg, Window.GetWindow(this));
             }
         }
@@ -522,7 +517,7 @@ namespace lorlatra.page
             }
             // Both filter radio buttons share this handler. The state comes from cbshouchang
             // alone.
-            isFavorite = cbshouchang.IsChecked == true? true:false;
+            isFavorite = cbshouchang.IsChecked == true;
             SetCityShowList();
             ResetSelectCity();
 

@@ -126,7 +126,6 @@ namespace lorlatra.tools
         {
             try
             {
-                var id = lineid.ToString();
                 return JsonConvert.DeserializeObject<DataBase<int>>(await NetHelper.HttpAsyncJson(url, this,true));
             }
             catch (AggregateException ex)
@@ -149,7 +148,6 @@ namespace lorlatra.tools
         {
             try
             {
-                var id = lineid.ToString();
                 return JsonConvert.DeserializeObject<DataBase<int>>(await NetHelper.HttpAsyncJson(url, this, true));
             }
             catch (AggregateException ex)

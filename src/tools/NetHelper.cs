@@ -98,7 +98,7 @@ namespace lorlatra.tools
                 {
                     var str = await response.Content.ReadAsStringAsync();
 
-                    JObject o = (JObject)JObject.Parse(str);
+                    JObject o = JObject.Parse(str);
 
                     // OK only when the JSON field "code" is 200; a missing field or a non-numeric
                     // value throws and is handled by the catch.

@@ -144,7 +144,6 @@ namespace lorlatra.tools
         {
             try
             {
-                var id = LineId.ToString();
                 return JsonConvert.DeserializeObject<DataBase<List<ProvinceNodeListBack>>>(await NetHelper.HttpAsyncJson(url, this,true));
             }
             catch (AggregateException ex)
