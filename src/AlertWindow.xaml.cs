@@ -40,23 +40,23 @@ namespace lorlatra
 		/// </summary>
 		public static bool? Show(string title, string content, Window pwindow, bool showCancel = false)
         {
-            AlertWindow MainWindowVar = new AlertWindow();
+            AlertWindow alert = new AlertWindow();
 
-            MainWindowVar.ShowContent = content;
-            MainWindowVar.ShowTitle = title;
-            MainWindowVar.ShowInTaskbar = false;
-            MainWindowVar.Owner = pwindow;
+            alert.ShowContent = content;
+            alert.ShowTitle = title;
+            alert.ShowInTaskbar = false;
+            alert.Owner = pwindow;
             if (showCancel)
             {
-                MainWindowVar.btnCancel.Visibility = Visibility.Visible;
+                alert.btnCancel.Visibility = Visibility.Visible;
             }
             else
             {
-				MainWindowVar.btnCancel.Visibility = Visibility.Collapsed;
+				alert.btnCancel.Visibility = Visibility.Collapsed;
 			}
             // Blocks until the window closes; the Show helpers all set the fields and buttons
             // before this call so Window_Loaded sees them.
-            return MainWindowVar.ShowDialog();
+            return alert.ShowDialog();
         }
 
         /// <summary>
@@ -64,15 +64,15 @@ namespace lorlatra
         /// </summary>
         public static bool? Show(string content, Window pwindow,string okbtn,string cancelbtn)
         {
-            AlertWindow MainWindowVar = new AlertWindow();
-            MainWindowVar.ShowContent = content;
-            MainWindowVar.ShowTitle = "提示";
-            MainWindowVar.ShowInTaskbar = false;
-            MainWindowVar.Owner = pwindow;
-            MainWindowVar.btnOk.Content = okbtn;
-			MainWindowVar.btnCancel.Content = cancelbtn;
-			MainWindowVar.btnCancel.Visibility = Visibility.Visible;
-			return MainWindowVar.ShowDialog();
+            AlertWindow alert = new AlertWindow();
+            alert.ShowContent = content;
+            alert.ShowTitle = "提示";
+            alert.ShowInTaskbar = false;
+            alert.Owner = pwindow;
+            alert.btnOk.Content = okbtn;
+			alert.btnCancel.Content = cancelbtn;
+			alert.btnCancel.Visibility = Visibility.Visible;
+			return alert.ShowDialog();
         }
 
         /// <summary>

@@ -83,8 +83,8 @@ namespace lorlatra
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     Config.SelectIpDataByName(line.Name);
 
-                    MainNewWindow lw = new MainNewWindow();
-                    lw.Show();
+                    MainNewWindow main = new MainNewWindow();
+                    main.Show();
                     this.Close();
 
                 }));
@@ -107,8 +107,8 @@ namespace lorlatra
             Config.InfoConfig.tokenInfo = "";
             Config.SaveConfig();
 
-            LoginWindow mw = new LoginWindow();
-            mw.Show();
+            LoginWindow login = new LoginWindow();
+            login.Show();
             this.Close();
         }
 

@@ -76,15 +76,15 @@ namespace lorlatra.newPage
 
         private async Task SendAuthCodeAsync()
         {
-            DataBase<object> d = await new SendAuthCode() { scene = "changemobile" }.PostDataAsync();
-            if (d.isSucess)
+            DataBase<object> result = await new SendAuthCode() { scene = "changemobile" }.PostDataAsync();
+            if (result.isSucess)
             {
                 StartCountdown(btnCode);
             }
             else
             {
                 btnCode.IsEnabled = true;
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
             }
         }
 
@@ -102,11 +102,11 @@ namespace lorlatra.newPage
 
         private async Task PrecheckAsync()
         {
-            DataBase<object> d = await new PrecheckMobile() { code = tbCode.Text }.PostDataAsync();
+            DataBase<object> result = await new PrecheckMobile() { code = tbCode.Text }.PostDataAsync();
             btnNext.IsEnabled = true;
-            if (d.isFail)
+            if (result.isFail)
             {
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
                 return;
             }
             // The step-1 countdown is no longer needed; step 2 starts with a free send button.
@@ -151,15 +151,15 @@ namespace lorlatra.newPage
 
         private async Task SendNewCodeAsync(string mobile)
         {
-            DataBase<object> d = await new SendMsg() { Mobile = mobile }.PostDataAsync();
-            if (d.isSucess)
+            DataBase<object> result = await new SendMsg() { Mobile = mobile }.PostDataAsync();
+            if (result.isSucess)
             {
                 StartCountdown(btnNewCode);
             }
             else
             {
                 btnNewCode.IsEnabled = true;
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
             }
         }
 
@@ -182,15 +182,15 @@ namespace lorlatra.newPage
 
         private async Task ChangeMobileAsync(string code, string mobile)
         {
-            DataBase<LoginDataBack> d = await new ChangeMobile() { code = code, mobile = mobile }.PostDataAsync();
-            if (d.isFail)
+            DataBase<LoginDataBack> result = await new ChangeMobile() { code = code, mobile = mobile }.PostDataAsync();
+            if (result.isFail)
             {
                 btnOk.IsEnabled = true;
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
                 return;
             }
             YzmTimer.Stop();
-            Config.LoginData = d.data;
+            Config.LoginData = result.data;
             DialogResult = true;
         }
         #endregion

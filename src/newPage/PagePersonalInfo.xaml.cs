@@ -37,8 +37,8 @@ namespace lorlatra.newPage
                 Config.LoginOut();
                 Config.InfoConfig.tokenInfo = "";
                 Config.SaveConfig();
-                LoginWindow l = new LoginWindow();
-                l.Show();
+                LoginWindow login = new LoginWindow();
+                login.Show();
                 (Window.GetWindow(this) as MainNewWindow).CloseMainWindow();
             }
         }

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using CommunityToolkit.Mvvm.Input;
 using lorlatra.tools;
-using static System.Runtime.CompilerServices.RuntimeHelpers;
 
 namespace lorlatra.newPage
 {
@@ -99,7 +98,7 @@ namespace lorlatra.newPage
         /// Title and content must not be empty. Contact is optional, and its format is checked only
         /// in phone mode; a WeChat ID is not checked.
         /// </summary>
-        private void Sumbit_Click(object sender, RoutedEventArgs e)
+        private void Submit_Click(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(tbTitle.Text))
             {
@@ -138,7 +137,7 @@ namespace lorlatra.newPage
         /// </summary>
         async Task CreateWorkOrderAsync(string title, string content, string contactInfo, int contactType)
         {
-            btSumbit.IsEnabled = false;
+            btSubmit.IsEnabled = false;
             // The images as they stand at submit are sent; the list may change while an upload is
             // awaited.
             var images = imageItems.ToList();
@@ -156,15 +155,15 @@ namespace lorlatra.newPage
                     else
                     {
                         AlertWindow.Show(result.msg, Window.GetWindow(this));
-                        btSumbit.IsEnabled = true;
+                        btSubmit.IsEnabled = true;
                         return;
                     }
                 }
             }
             // Server URLs are sent in the same order as the images appear in the list.
-            DataBase<object> result1 = await new WorkOrderCreate { title = title, content = content, contact = contactInfo, contactType = contactType, images = images.Select(x => x.ServerUrl).ToList() }.PostDataAsync();
-            btSumbit.IsEnabled = true;
-            if (result1.isSucess)
+            DataBase<object> created = await new WorkOrderCreate { title = title, content = content, contact = contactInfo, contactType = contactType, images = images.Select(x => x.ServerUrl).ToList() }.PostDataAsync();
+            btSubmit.IsEnabled = true;
+            if (created.isSucess)
             {
                 AlertWindow.Show("提交成功", Window.GetWindow(this));
                 // Only a successful submission leaves the page. On failure the form stays filled
@@ -173,7 +172,7 @@ namespace lorlatra.newPage
             }
             else
             {
-                AlertWindow.Show(result1.msg, Window.GetWindow(this));
+                AlertWindow.Show(created.msg, Window.GetWindow(this));
             }
         }
     }

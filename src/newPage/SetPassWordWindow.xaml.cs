@@ -47,8 +47,8 @@ namespace lorlatra.newPage
 
         private async Task GetServerYzmAsync()
         {
-            DataBase<object> d = await new SendAuthCode() { scene = "changepwd"}.PostDataAsync();
-            if(d.isSucess)
+            DataBase<object> result = await new SendAuthCode() { scene = "changepwd"}.PostDataAsync();
+            if(result.isSucess)
             {
                 // 60 ticks at one per second before a new code can be requested.
                 yzmTimerCount = 60;
@@ -57,7 +57,7 @@ namespace lorlatra.newPage
             else
             {
                 btnServerCode.IsEnabled = true;
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
             }
         }
         private void YzmTimer_Tick(object sender, System.EventArgs e)
@@ -118,17 +118,17 @@ namespace lorlatra.newPage
 
         private async Task ChangePwdAsync()
         {
-            DataBase<object> d = await new ChangePwd() { code = tbServerYzm.Text, password = tbPwd1.Password,repassword=tbPwd2.Password }.PostDataAsync();
-            if (d.isSucess)
+            DataBase<object> result = await new ChangePwd() { code = tbServerYzm.Text, password = tbPwd1.Password,repassword=tbPwd2.Password }.PostDataAsync();
+            if (result.isSucess)
             {
                 // The server message is shown for both outcomes.
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
                 Close();
             }
             else
             {
                 btnOk.IsEnabled = true;
-                AlertWindow.Show(d.msg, this);
+                AlertWindow.Show(result.msg, this);
             }
         }
     }

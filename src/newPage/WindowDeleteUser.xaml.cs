@@ -28,10 +28,10 @@ namespace lorlatra.newPage
 
         private async Task DeleteUser()
         {
-            DataBase <object> d = await new DelUser().PostDataAsync();
+            DataBase <object> result = await new DelUser().PostDataAsync();
             // The server message is shown once, whatever the result.
-            AlertWindow.Show(d.msg, GetWindow(this));
-            if (d.isSucess)
+            AlertWindow.Show(result.msg, GetWindow(this));
+            if (result.isSucess)
             {
                 // Tells the ShowDialog caller that the account was deleted. Setting it also closes
                 // the window.

@@ -26,6 +26,6 @@ namespace lorlatra.page
         /// <summary>
         /// 34 is only the starting capacity; the list can still grow past it.
         /// </summary>
-        private List<string> proviceList = new List<string>(34);
+        private List<string> provinceList = new List<string>(34);
     }
 }
