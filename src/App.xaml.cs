@@ -116,7 +116,7 @@ namespace lorlatra
                 // A missing resource throws instead of returning "".
                 if (strm == null) throw new FileNotFoundException("资源 " + res + " 未找到！");
                 byte[] buf = new byte[(int)strm.Length];
-                strm.Read(buf, 0, (int)buf.Length);
+                strm.Read(buf, 0, buf.Length);
                 File.WriteAllBytes(path, buf);
                 return path;
             }

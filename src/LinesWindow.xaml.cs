@@ -38,7 +38,7 @@ namespace lorlatra
 		}
 
 		private ObservableCollection<IpLineShow> lineShow = new ObservableCollection<IpLineShow>();
-        private void Page_Loaded(object sender, RoutedEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
 
             // Bound to the collection before it is filled, so the list updates through
