@@ -2,7 +2,8 @@
 namespace lorlatra
 {
     /// <summary>
-    /// Tunnel parameters for one line.
+    /// Tunnel parameters for one line. Shares its name with lorlatra.DownloadHelper.Model.ClientConfig,
+    /// so code that imports both namespaces has to qualify it.
     /// </summary>
     public class ClientConfig
     {
@@ -12,10 +13,6 @@ namespace lorlatra
         public string serverConfig { get; set; }
         public string serverDomainName { get; set; }
         public int serverPort { get; set; }
-        /// <summary>
-        /// Shares its name with lorlatra.DownloadHelper.Model.ClientConfig, so code that imports
-        /// both namespaces has to qualify it.
-        /// </summary>
         public string filename { get; set; }
 
         public string serverPublickey { get; set; }

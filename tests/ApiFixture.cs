@@ -79,7 +79,7 @@ namespace lorlatra.Tests
         }
 
         /// <summary>
-        /// The phone login job as LoginWindow runs it, for a new user whose real name is then
+        /// The phone login as LoginWindow runs it, for a new user whose real name is then
         /// verified; leaves Config.LoginData set and the line list loaded.
         /// </summary>
         public async Task<LoginDataBack> LoginNewUserAsync()
