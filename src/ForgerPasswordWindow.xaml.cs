@@ -143,7 +143,7 @@ namespace lorlatra
             }
             // Disabled to prevent double submission; ResetPassword re-enables it once the reply
             // arrives, whatever the result.
-            this.btnLogin.IsEnabled = false;
+            this.btnOk.IsEnabled = false;
 
             ResetPassword(tbPhone.Text, tbPwd1.Password, tbServerYzm.Text);
         }
@@ -151,7 +151,7 @@ namespace lorlatra
         private async void ResetPassword(string phone,string pwd,string code)
         {
             var result = await new ForgetPassword { Mobile = phone, Password = pwd, Code = code }.PostDataAsync();
-            this.btnLogin.IsEnabled = true;
+            this.btnOk.IsEnabled = true;
 			if (result.isFail)
 			{
 				AlertWindow.Show(result.msg, this);
