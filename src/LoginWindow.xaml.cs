@@ -89,7 +89,7 @@ namespace lorlatra
             YzmTimer.Tick += YzmTimer_Tick;
         }
 
-        private async System.Threading.Tasks.Task loadVersionAsync()
+        private async Task loadVersionAsync()
         {
             var back = await new ExeVersion().PostDataAsync();
 
@@ -101,7 +101,7 @@ namespace lorlatra
                 return;
             }
 
-            string localVersion = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
+            string localVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
             if (back.data.versioncode != localVersion)
             {
@@ -282,7 +282,7 @@ namespace lorlatra
             }
         }
 
-        private async System.Threading.Tasks.Task DoLoginMobileAsync(string mobile, string code)
+        private async Task DoLoginMobileAsync(string mobile, string code)
         {
             var data = new LoginMobile() { Mobile = mobile, Code = code };
             var back = await data.PostDataAsync();
@@ -329,7 +329,7 @@ namespace lorlatra
             btnLogin.IsEnabled = true;
         }
 
-        private async System.Threading.Tasks.Task DoLoginAsync(string name, string pass)
+        private async Task DoLoginAsync(string name, string pass)
         {
             var data = new LoginData() { UserName = name, Password = pass };
             var back = await data.PostDataAsync();
@@ -393,7 +393,7 @@ namespace lorlatra
             }
         }
 
-        private async System.Threading.Tasks.Task LoadIpListAsync()
+        private async Task LoadIpListAsync()
         {
             var back = await Config.LoadIpListAsync();
             if (back.isFail)
@@ -481,7 +481,7 @@ namespace lorlatra
             GetServerYzmAsync(tbPhone.Text);
         }
 
-        private async System.Threading.Tasks.Task GetServerYzmAsync(string mobile)
+        private async Task GetServerYzmAsync(string mobile)
         {
             var data = new SendMsg() { Mobile = mobile };
             var back = await data.PostDataAsync();
@@ -543,7 +543,7 @@ namespace lorlatra
             wxsid = "";
         }
 
-        private async System.Threading.Tasks.Task LoadWx()
+        private async Task LoadWx()
         {
             var data = new WxLogin();
             var back = await data.PostDataAsync();
