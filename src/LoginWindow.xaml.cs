@@ -79,11 +79,11 @@ namespace lorlatra
             }
 
             cbPassword.IsChecked = Config.InfoConfig.saveUser;
-            cbys.IsChecked = Config.InfoConfig.checkXiyi;
+            cbAgree.IsChecked = Config.InfoConfig.checkXiyi;
 
             newYzm();
 
-            tbVV.Text = string.Format("V{0}", Application.ResourceAssembly.GetName().Version);
+            tbVersion.Text = string.Format("V{0}", Application.ResourceAssembly.GetName().Version);
 
             YzmTimer.Interval = 1000;
             YzmTimer.Tick += YzmTimer_Tick;
@@ -236,7 +236,7 @@ namespace lorlatra
                     return;
                 }
 
-                if (cbys.IsChecked != true)
+                if (cbAgree.IsChecked != true)
                 {
                     AlertWindow.Show("请先同意《用户协议》和《隐私政策》", this);
                     return;
@@ -260,7 +260,7 @@ namespace lorlatra
                     return;
                 }
 
-                if (cbys.IsChecked != true)
+                if (cbAgree.IsChecked != true)
                 {
                     AlertWindow.Show("请先同意《用户协议》和《隐私政策》", this);
                     return;

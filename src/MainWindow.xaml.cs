@@ -102,7 +102,7 @@ namespace lorlatra
 
 
 
-            tbVVV.Text = Application.ResourceAssembly.GetName().Version.ToString();
+            tbVersion.Text = Application.ResourceAssembly.GetName().Version.ToString();
 
             setSelectLine();
 

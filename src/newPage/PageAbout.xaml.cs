@@ -44,7 +44,7 @@ namespace lorlatra.newPage
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            SetVerionShow();
+            SetVersionShow();
             LoadQd();
         }
 
@@ -58,20 +58,20 @@ namespace lorlatra.newPage
             base64 = base64.Substring(base64.IndexOf(',') + 1);
 
             byte[] photo = Convert.FromBase64String(base64);
-            BitmapImage b = new BitmapImage();
-            b.BeginInit();
+            BitmapImage bitmap = new BitmapImage();
+            bitmap.BeginInit();
             // The stream is set before EndInit, which decodes the image from it.
-            b.StreamSource = new MemoryStream(photo);
-            b.EndInit();
-            igQd.Source = b;
+            bitmap.StreamSource = new MemoryStream(photo);
+            bitmap.EndInit();
+            igQd.Source = bitmap;
         }
 
-        private void SetVerionShow()
+        private void SetVersionShow()
         {
             // Shows the assembly version, while the update check compares the file version, so the
             // two can differ.
             Version v = Assembly.GetExecutingAssembly().GetName().Version;
-            tbVersion.Text = $"{v.ToString()}";
+            tbVersion.Text = v.ToString();
         }
 
         private void Update_Click(object sender, RoutedEventArgs e)
